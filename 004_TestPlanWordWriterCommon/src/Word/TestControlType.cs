@@ -1,0 +1,8 @@
+namespace TestPlanWordWriter.Common.Word
+{
+    public enum TestControlType
+    {
+        TestPlanControl,
+        TestResultsControl
+    }
+}
