@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Microsoft.TeamFoundation.TestManagement.Client;
 using Microsoft.TeamFoundation.Client;
 using System.Threading;
@@ -198,22 +199,22 @@ namespace TestPlanWordWriter.Common
             }
             else if (resultsSettings.Options == TestResultsOptions.Build)
             {
-                FillTestResultsInfoFromBuildSpecific(resultsInfo, testCase, testSuite, testPlan, resultsSettings);
+                FillTestResultsInfoFromBuildSpecific(resultsInfo, testPoint, testCase, testSuite, testPlan, resultsSettings);
             }
             else if (resultsSettings.Options == TestResultsOptions.AllResults)
             {
-                FillTestResultsInfoFromAllResults(resultsInfo, testCase, testSuite, testPlan);
+                FillTestResultsInfoFromAllResults(resultsInfo, testPoint, testCase, testSuite, testPlan);
             }
         }
 
 
 
-        private void FillTestResultsInfoFromAllResults(List<TestResultInfo> testPointsResults, ITestCase testCase, ITestSuiteBase testSuite, ITestPlan testPlan)
+        private void FillTestResultsInfoFromAllResults(List<TestResultInfo> testPointsResults, ITestPoint point, ITestCase testCase, ITestSuiteBase testSuite, ITestPlan testPlan)
         {
             var queryText = String.Format(@"SELECT * FROM TestPoint WHERE SuiteId = {0} AND TestCaseId = {1}", testSuite.Id, testCase.Id);
             var testPoints = testPlan.QueryTestPoints(queryText);
 
-            foreach (var testPoint in testPoints)
+            foreach (var testPoint in testPoints.Where(p => p.Id == point.Id))
             {
                 var queryResuls = String.Format(@"SELECT * FROM TestResult WHERE TestPointId = {0}", testPoint.Id);
                 var testCaseResults = this.TestProject.TestResults.Query(queryResuls);
@@ -228,7 +229,7 @@ namespace TestPlanWordWriter.Common
 
 
 
-        private void FillTestResultsInfoFromBuildSpecific(List<TestResultInfo> testPointsResults, ITestCase testCase, ITestSuiteBase testSuite, ITestPlan testPlan, TestResultsSettings resultsSettings)
+        private void FillTestResultsInfoFromBuildSpecific(List<TestResultInfo> testPointsResults, ITestPoint point, ITestCase testCase, ITestSuiteBase testSuite, ITestPlan testPlan, TestResultsSettings resultsSettings)
         {
             if (String.IsNullOrEmpty(resultsSettings.SpecificBuildNumber))
                 throw new InvalidOperationException("resultsSettings.SpecificBuildNumber has not been assigned");
@@ -236,7 +237,7 @@ namespace TestPlanWordWriter.Common
             var queryPointsText = String.Format(@"SELECT * FROM TestPoint WHERE SuiteId = {0} AND TestCaseId = {1}", testSuite.Id, testCase.Id);
             var testPoints = testPlan.QueryTestPoints(queryPointsText);
 
-            foreach (var testPoint in testPoints)
+            foreach (var testPoint in testPoints.Where(p => p.Id == point.Id))
             {
                 var runsQueryText = String.Format(@"SELECT * FROM TestRun WHERE BuildNumber = '{0}'", resultsSettings.SpecificBuildNumber.Replace("'", "''"));
                 var testRuns = this.TestProject.TestRuns.Query(runsQueryText);

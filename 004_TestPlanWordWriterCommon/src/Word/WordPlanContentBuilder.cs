@@ -65,6 +65,7 @@ namespace TestPlanWordWriter.Common.Word
 
         public void FillCompositeElementContent(TestPlanInfo planInfo, OpenXmlCompositeElement mainContentContainer)
         {
+            this.converter = this.converter ?? new NotesFor.HtmlToOpenXml.HtmlConverter(mainContentContainer.Ancestors<Document>().First().MainDocumentPart);
             AppendTitleAndDescriptionParagraph(mainContentContainer, planInfo.Name, planInfo.Description, _settings.TestPlanStyleName, _settings.TestPlanDescriptionStyleName);
             FillSuiteChildrenContent(planInfo.RootSuite, mainContentContainer, 0);
         }
