@@ -143,7 +143,6 @@ namespace Microsoft.SharePoint.Administration
 
         public enum SPWebConfigModificationType
         {
-            EnsureChildNode,
             EnsureAttribute
         }
 

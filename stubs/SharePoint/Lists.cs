@@ -19,7 +19,6 @@ namespace Microsoft.SharePoint
     public enum SPFieldType
     {
         Text,
-        Number,
         DateTime
     }
 

@@ -53,9 +53,9 @@ namespace Microsoft.SharePoint
 
         public Guid ID { get; private set; }
 
-        public SPWebApplication WebApplication { get; private set; }
+        internal SPWebApplication WebApplication { get; private set; }
 
-        public string ServerRelativeUrl { get; private set; }
+        internal string ServerRelativeUrl { get; private set; }
 
         public SPWebCollection AllWebs { get; private set; }
 
@@ -145,7 +145,7 @@ namespace Microsoft.SharePoint
         /// <summary>
         /// Gets the web's path relative to its site collection, empty for the root web.
         /// </summary>
-        public string Url { get; private set; }
+        internal string Url { get; private set; }
 
         public SPListCollection Lists
         {

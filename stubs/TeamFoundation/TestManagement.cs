@@ -19,8 +19,7 @@ namespace Microsoft.TeamFoundation.TestManagement.Client
         None,
         Passed,
         Failed,
-        Blocked,
-        NotExecuted
+        Blocked
     }
 
     public interface ITestManagementService

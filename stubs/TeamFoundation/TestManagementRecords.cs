@@ -25,7 +25,7 @@ namespace Microsoft.TeamFoundation.TestManagement.Client
 
         public ITestPlan Find(int planId)
         {
-            return this.Query("SELECT * FROM TestPlan WHERE Id = " + planId).FirstOrDefault();
+            return this.project.Elements("TestPlan").Where(plan => (int)plan.Attribute("Id") == planId).Select(plan => new TestPlan(this.project, plan)).FirstOrDefault();
         }
 
         public ITestPlanCollection Query(string queryText)
