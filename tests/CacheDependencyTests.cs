@@ -106,6 +106,9 @@ namespace Tests
             var item = this.AddItem();
             var other = this.AddItem();
 
+            // A second version, so that the oldest version is not the newest one.
+            item.Update();
+
             Assert.True(Stays(Cache(new SPListItemCacheDependency(item, Interval)), other.Update));
             Assert.False(Stays(Cache(new SPListItemCacheDependency(item, Interval)), item.Update));
         }

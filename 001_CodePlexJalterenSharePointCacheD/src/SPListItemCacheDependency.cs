@@ -53,7 +53,7 @@ namespace CodePlex.Jalteren.SharePoint.CacheDependencies
                 item.ParentList.ID, 
                 item.ID);
 
-            this.lastModified = item.Versions[item.Versions.Count - 1].Created;
+            this.lastModified = item.Versions[0].Created;
             this.uniqueId = item.ID + item.ParentList.ID.ToString() + item.ParentList.ParentWeb.ID + item.ParentList.ParentWeb.Site.ID;
         }
 
@@ -90,7 +90,7 @@ namespace CodePlex.Jalteren.SharePoint.CacheDependencies
         protected override bool HasObjectChanged(object source)
         {
             var item = (SPListItem)source;
-            var latestModifiedDate = item.Versions[item.Versions.Count - 1].Created;
+            var latestModifiedDate = item.Versions[0].Created;
 
             return this.lastModified != latestModifiedDate;
         }

@@ -1,8 +1,8 @@
 /*
  * Stand-in for the SharePoint server object model (Microsoft.SharePoint): lists and list items of
  * the in-process farm. Saving a new item adds it to its list, every item Update adds a version
- * (oldest first) and moves the list's LastItemModifiedDate, and Delete moves LastItemDeletedDate.
- * Looking up a list or item that is gone throws ArgumentException.
+ * (newest first, as SharePoint keeps them) and moves the list's LastItemModifiedDate, and Delete
+ * moves LastItemDeletedDate. Looking up a list or item that is gone throws ArgumentException.
  */
 using System;
 using System.Collections.Generic;
@@ -255,7 +255,7 @@ namespace Microsoft.SharePoint
         }
 
         /// <summary>
-        /// Gets a version; they stand oldest first.
+        /// Gets a version; they stand newest first, so index 0 is the current version.
         /// </summary>
         public SPListItemVersion this[int index]
         {
@@ -264,7 +264,7 @@ namespace Microsoft.SharePoint
 
         internal void Add(DateTime created)
         {
-            this.versions.Add(new SPListItemVersion { Created = created });
+            this.versions.Insert(0, new SPListItemVersion { Created = created });
         }
     }
 
