@@ -18,7 +18,7 @@ namespace Examples
         {
             var planId = int.Parse(args[2]);
             var results = new TestResultsSettings { Options = (TestResultsOptions)Enum.Parse(typeof(TestResultsOptions), args[3]) };
-            if (results.Options == TestResultsOptions.Build)
+            if (results.Options == TestResultsOptions.Build && args.Length > 5)
             {
                 results.SpecificBuildNumber = args[4];
             }
