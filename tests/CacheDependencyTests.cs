@@ -101,6 +101,18 @@ namespace Tests
         }
 
         [Fact]
+        public void ListDependencyStopsCheckingOnceItsEntryIsRemoved()
+        {
+            var dependency = new SPListCacheDependency(this.list, false, false, Interval);
+            HttpRuntime.Cache.Remove(Cache(dependency));
+
+            this.AddItem();
+            Thread.Sleep(TimeSpan.FromMilliseconds(Interval * 15));
+
+            Assert.False(dependency.HasChanged);
+        }
+
+        [Fact]
         public void ItemDependencyDropsTheEntryOnANewVersionOnly()
         {
             var item = this.AddItem();

@@ -57,6 +57,16 @@ namespace CodePlex.Jalteren.SharePoint.CacheDependencies
             this.timer.Start();
         }
 
+        /// <summary>
+        /// Stops and releases the timer when the dependency is disposed, which happens when its
+        /// cache entry changes, expires or is removed.
+        /// </summary>
+        protected override void DependencyDispose()
+        {
+            this.timer.Dispose();
+            base.DependencyDispose();
+        }
+
         #endregion Methods
 
         /// <summary>
