@@ -28,6 +28,13 @@ namespace Tests
             Assert.Equal(webApplication.WebConfigModifications, webApplication.AppliedWebConfigModifications);
             Assert.Equal(webApplication.WebConfigModifications, webApplication.SavedWebConfigModifications);
 
+            // As SharePoint loads them again from its configuration database: equal modifications, other instances.
+            foreach (var m in added)
+            {
+                webApplication.WebConfigModifications.Remove(m);
+                webApplication.WebConfigModifications.Add(new SPWebConfigModification(m.Name, m.Path) { Owner = m.Owner, Type = m.Type, Value = m.Value });
+            }
+
             receiver.FeatureDeactivating(properties);
 
             Assert.Equal(new[] { own }, webApplication.WebConfigModifications);

@@ -30,17 +30,17 @@ namespace Debug
       SPWebApplication webapp = (SPWebApplication)properties.Feature.Parent;
       foreach (var m in Modifications)
         webapp.WebConfigModifications.Add(m);
-      webapp.WebService.ApplyWebConfigModifications();
       webapp.Update();
+      webapp.WebService.ApplyWebConfigModifications();
     }
 
     public override void FeatureDeactivating(SPFeatureReceiverProperties properties)
     {
       SPWebApplication webapp = (SPWebApplication)properties.Feature.Parent;
       foreach (var m in Modifications.Reverse())
-        webapp.WebConfigModifications.Remove(m);
-      webapp.WebService.ApplyWebConfigModifications();
+        webapp.WebConfigModifications.Remove(webapp.WebConfigModifications.FirstOrDefault(s => s.Name == m.Name && s.Path == m.Path && s.Owner == m.Owner));
       webapp.Update();
+      webapp.WebService.ApplyWebConfigModifications();
     }
   }
 

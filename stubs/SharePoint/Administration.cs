@@ -1,8 +1,9 @@
 /*
  * Stand-in for the SharePoint server object model (Microsoft.SharePoint.Administration): the local
  * farm with its web service, web applications, alternate URLs and site collections, and web.config
- * modifications. It edits no web.config file: ApplyWebConfigModifications and Update keep what
- * they were given, so that a caller can see it.
+ * modifications. It edits no web.config file: Update saves a web application's modifications, as
+ * SharePoint stores them in its configuration database, and ApplyWebConfigModifications applies
+ * what was saved; both keep it so that a caller can see it.
  */
 using System;
 using System.Collections.Generic;
@@ -56,14 +57,15 @@ namespace Microsoft.SharePoint.Administration
         public Collection<SPWebApplication> WebApplications { get; private set; }
 
         /// <summary>
-        /// Applies each web application's modifications: the stand-in keeps them as its
+        /// Applies each web application's saved modifications, those of its last Update, as
+        /// SharePoint applies what the configuration database holds: the stand-in keeps them as its
         /// AppliedWebConfigModifications.
         /// </summary>
         public void ApplyWebConfigModifications()
         {
             foreach (var webApplication in this.WebApplications)
             {
-                webApplication.AppliedWebConfigModifications = webApplication.WebConfigModifications.ToList();
+                webApplication.AppliedWebConfigModifications = webApplication.SavedWebConfigModifications.ToList();
             }
         }
     }
