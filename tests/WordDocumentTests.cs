@@ -20,11 +20,11 @@ namespace Tests
             return TestPlanDocWriterSettings.CreateFromFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DefaultSettings.xml"));
         }
 
-        private static WordprocessingDocument Write(TestResultsOptions options, string tag)
+        private static WordprocessingDocument Write(TestResultsOptions options, string tag, TestPlanDocWriterSettings settings = null)
         {
             var stream = new MemoryStream();
             var styles = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DefaultStyles.xml"));
-            new WordPlanContentBuilder(Settings(), new ContentControlIdentification(tag)).BuildPackageContent(TestPlanBuilderTests.Build(options), styles, stream);
+            new WordPlanContentBuilder(settings ?? Settings(), new ContentControlIdentification(tag)).BuildPackageContent(TestPlanBuilderTests.Build(options), styles, stream);
             return WordprocessingDocument.Open(stream, false);
         }
 
@@ -64,6 +64,37 @@ namespace Tests
         }
 
         [Fact]
+        public void SettingsWithoutSuiteLevelsLeaveSuiteTitlesUnstyled()
+        {
+            var settings = Settings();
+            settings.TestSuiteLevelsSettings = null;
+
+            using (var document = Write(TestResultsOptions.None, ContentControlIdentification.BuildTag(1), settings))
+            {
+                Assert.Contains(": Lockout", Content(document.MainDocumentPart.Document.Body));
+            }
+        }
+
+        [Fact]
+        public void FlatDocumentKeepsItsBinaryParts()
+        {
+            var styles = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DefaultStyles.xml"))
+                .Replace("Target=\"styles.xml\"/>", "Target=\"styles.xml\"/><Relationship Id=\"rId2\" Type=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships/image\" Target=\"media/image1.png\"/>")
+                .Replace("</pkg:package>", "<pkg:part pkg:name=\"/word/media/image1.png\" pkg:contentType=\"image/png\"><pkg:binaryData>iVBORw0KGgo=</pkg:binaryData></pkg:part></pkg:package>");
+            var stream = new MemoryStream();
+
+            new OpcStreamBuilder(styles).BuildOpenDocumentStream(stream);
+
+            using (var document = WordprocessingDocument.Open(stream, false))
+            using (var image = document.MainDocumentPart.GetPartById("rId2").GetStream())
+            {
+                var read = new MemoryStream();
+                image.CopyTo(read);
+                Assert.Equal(Convert.FromBase64String("iVBORw0KGgo="), read.ToArray());
+            }
+        }
+
+        [Fact]
         public void ResultsControlWritesColouredResultsTables()
         {
             using (var document = Write(TestResultsOptions.AllResults, "TPDW#1#AllResults"))
@@ -90,7 +121,8 @@ namespace Tests
                     new Paragraph(new Run(new Text("Intro"))),
                     Control("TPDW#2", "old plan"),
                     Control("Other", "kept"),
-                    Control("TestPlanDocWriter#1#MostRecent", "old results")));
+                    Control("TestPlanDocWriter#1#MostRecent", "old results"),
+                    new SdtBlock(new SdtProperties(new SdtId { Val = 9 }), new SdtContentBlock(new Paragraph(new Run(new Text("Notes"))), Control("TPDW#2", "old plan")))));
             }
 
             new DocumentContentRefresh().RefreshTestPlans(stream, TestPlanBuilderTests.OpenCollection(), "Demo", Settings(), CancellationToken.None);
@@ -104,6 +136,8 @@ namespace Tests
                 Assert.Equal("kept", controls[1].InnerText);
                 Assert.Equal("Title: Release 1", Content(controls[2])[0]);
                 Assert.StartsWith("Outcome|", Content(controls[2]).First(line => !line.Contains(": ")));
+                Assert.Equal("Notes", controls[3].Elements<Paragraph>().Single().InnerText);
+                Assert.Equal("Title: Release 2", Content(controls[3].Elements<SdtBlock>().Single().SdtContentBlock)[0]);
             }
         }
 

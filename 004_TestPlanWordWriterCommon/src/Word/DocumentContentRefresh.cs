@@ -22,7 +22,7 @@ namespace TestPlanWordWriter.Common.Word
                 //Find all content controls with a planID
                 foreach (SdtElement contentControl in mainPart.Document.Descendants<SdtElement>().ToList())
                 {
-                    var controlTag = contentControl.Descendants<Tag>().FirstOrDefault();
+                    var controlTag = contentControl.SdtProperties?.GetFirstChild<Tag>();
                     if (controlTag != null)
                     {
                         var controlTagContent = controlTag.Val.Value;

@@ -108,6 +108,15 @@ namespace TestPlanWordWriter.Common.Word
                     using (var writer = XmlWriter.Create(stream))
                         part.Element(packageNs + "xmlData").Elements().First().WriteTo(writer);
                 }
+                else
+                {
+                    // binary content, such as an image, is stored as base64 text
+                    var partObj = package.CreatePart(new Uri(name, UriKind.Relative), contentType, CompressionOption.SuperFast);
+                    var data = Convert.FromBase64String((string)part.Element(packageNs + "binaryData"));
+
+                    using (var stream = partObj.GetStream(FileMode.Create))
+                        stream.Write(data, 0, data.Length);
+                }
             }
         }
 

@@ -74,7 +74,7 @@ namespace TestPlanWordWriter.Common.Word
         {          
             string testSuiteStyleName = null;
             string testSuiteDescriptionStyleName = null;
-            if (suiteLevel <= _settings.TestSuiteLevelsSettings.Count)
+            if (_settings.TestSuiteLevelsSettings != null && suiteLevel <= _settings.TestSuiteLevelsSettings.Count)
             {
                 testSuiteStyleName = _settings.TestSuiteLevelsSettings[suiteLevel - 1].TestSuiteStyleName;
                 testSuiteDescriptionStyleName = _settings.TestSuiteLevelsSettings[suiteLevel - 1].TestSuiteDescription;
