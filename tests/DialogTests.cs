@@ -71,6 +71,35 @@ namespace Tests
         }
 
         [Fact]
+        public void ProgressFormShowsAFailedBuildAndCloses()
+        {
+            var plans = new List<UIControlInfo> { new UIControlInfo { ControlIdentification = new ContentControlIdentification("TPDW#99") } };
+            using (var form = new TestInfoProgressForm { TeamProjectCollection = TestPlanBuilderTests.OpenCollection(), TeamProjectName = "Demo", Plans = plans })
+            using (var timer = new Timer { Interval = 100 })
+            {
+                var shown = new List<string>();
+                var watch = Stopwatch.StartNew();
+                timer.Tick += (sender, args) =>
+                {
+                    if (watch.ElapsedMilliseconds > 5000)
+                    {
+                        form.Close();
+                    }
+
+                    foreach (var box in Application.OpenForms.Cast<Form>().Where(open => open != form).ToList())
+                    {
+                        shown.Add(box.Text);
+                        box.Close();
+                    }
+                };
+                timer.Start();
+
+                Assert.Equal(DialogResult.Abort, form.ShowDialog());
+                Assert.Equal(new[] { "Progress" }, shown);
+            }
+        }
+
+        [Fact]
         public void ProgressFormCancelStopsTheBuild()
         {
             var plans = new List<UIControlInfo> { new UIControlInfo { ControlIdentification = new ContentControlIdentification("TPDW#1") } };

@@ -1,6 +1,7 @@
 /*
  * Runs the slow build of plan details on a background task while this dialog shows progress, and
- * closes itself with OK once every requested plan is built. The caller sets TeamProjectCollection,
+ * closes itself with OK once every requested plan is built, or shows the error and closes with
+ * Abort when a build fails. The caller sets TeamProjectCollection,
  * TeamProjectName and Plans before showing the form; Load then starts DoWork, which hands the
  * collection and project name to a TestPlanInfoSimpleBuilder and subscribes to its progress
  * events. Each event handler formats its message on the worker thread, queues the control update
@@ -227,6 +228,20 @@ namespace TestPlanWordWriter.UI
                         catch (OperationCanceledException)
                         {   //canceling task is normal located here event
                             //no additional notification 
+                        }
+                        catch (Exception ex) when (!this.cts.IsCancellationRequested)
+                        {
+                            // Any other failure is shown on the UI thread, and the dialog then
+                            // closes with Abort, so the caller does not read TestPlansInfo.
+                            Task.Factory.StartNew(
+                                () =>
+                                {
+                                    MessageBox.Show(this, ex.Message, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                                    this.DialogResult = DialogResult.Abort;
+                                    this.Close();
+                                },
+                                CancellationToken.None, TaskCreationOptions.None, taskScheduler
+                                ).Wait();
                         }
                     }, cts.Token);
             }
