@@ -192,13 +192,14 @@ namespace CodePlex.Jalteren.SharePoint.Testing
         {
             if (!isDisposed)
             {
-                // When a browser was opened, it is closed, and then the impersonation begun in the
-                // constructor is reverted.
+                // When a browser was opened, it is closed; the impersonation begun in the
+                // constructor is then reverted either way.
                 if (browser != null)
                 {
                     browser.Close();
-                    impersonationContext.Undo();
                 }
+
+                impersonationContext.Undo();
             }
 
             isDisposed = true;
