@@ -129,7 +129,7 @@ namespace TestPlanWordWriter.UI
 
         }
 
-        private void button1_Click(object sender, EventArgs e)
+        private void btnOK_Click(object sender, EventArgs e)
         {
 
         }
