@@ -113,8 +113,8 @@ namespace TestPlanWordWriter.Common
                 var staticSuite = testSuite as IStaticTestSuite;
                 foreach (var subSuite in staticSuite.SubSuites)
                 {
-                    var innreSuiteInfo = BuildTestSuiteInfoRecursive(subSuite, testPlan, cancelToken, resultsSettings);
-                    result.InnerSuites.Add(innreSuiteInfo);
+                    var innerSuiteInfo = BuildTestSuiteInfoRecursive(subSuite, testPlan, cancelToken, resultsSettings);
+                    result.InnerSuites.Add(innerSuiteInfo);
                 }
             }
 
@@ -216,8 +216,8 @@ namespace TestPlanWordWriter.Common
 
             foreach (var testPoint in testPoints.Where(p => p.Id == point.Id))
             {
-                var queryResuls = String.Format(@"SELECT * FROM TestResult WHERE TestPointId = {0}", testPoint.Id);
-                var testCaseResults = this.TestProject.TestResults.Query(queryResuls);
+                var queryResultsText = String.Format(@"SELECT * FROM TestResult WHERE TestPointId = {0}", testPoint.Id);
+                var testCaseResults = this.TestProject.TestResults.Query(queryResultsText);
 
                 foreach (var testCaseResult in testCaseResults)
                 {
@@ -268,11 +268,11 @@ namespace TestPlanWordWriter.Common
             }
             else if (action is ISharedStepReference)
             {
-                var s = action as ISharedStepReference;
-                var sharedStep = s.FindSharedStep();
-                foreach (var action2 in sharedStep.Actions)
+                var sharedStepReference = action as ISharedStepReference;
+                var sharedStep = sharedStepReference.FindSharedStep();
+                foreach (var sharedAction in sharedStep.Actions)
                 {
-                    FillTestStepsFromAction(testSteps, action2);
+                    FillTestStepsFromAction(testSteps, sharedAction);
                 }
             }
         }
