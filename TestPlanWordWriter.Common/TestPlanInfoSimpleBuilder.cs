@@ -80,8 +80,7 @@ namespace TestPlanWordWriter.Common
             OnBeforeTestPlanProcess(testPlan);
             var rootSuiteInfo = BuildTestSuiteInfoRecursive(testPlan.RootSuite, testPlan, cancelToken, resultsSettings);
 
-            var planInfo = new TestPlanInfo(testPlan, rootSuiteInfo);
-            return planInfo;
+            return new TestPlanInfo(testPlan, rootSuiteInfo);
         }
 
 
@@ -159,8 +158,7 @@ namespace TestPlanWordWriter.Common
 
             var testPoints = BuildTestPoints(testCase, testSuite, testPlan, resultsSettings);
 
-            var testCaseInfo = new TestCaseInfo(testCase, testSteps, testPoints);
-            return testCaseInfo;
+            return new TestCaseInfo(testCase, testSteps, testPoints);
         }
 
 

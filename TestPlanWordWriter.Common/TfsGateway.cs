@@ -9,9 +9,7 @@ namespace TestPlanWordWriter.Common
         public static WorkItem GetWorkItem(TfsTeamProjectCollection tpc, int workItemId)
         {
             var wis = tpc.GetService<WorkItemStore>();
-            var wi = wis.GetWorkItem(workItemId);
-
-            return wi;
+            return wis.GetWorkItem(workItemId);
         }
 
 
@@ -21,8 +19,7 @@ namespace TestPlanWordWriter.Common
             ITestManagementService tms = (ITestManagementService)tpc.GetService(typeof(ITestManagementService));
             ITestManagementTeamProject test = tms.GetTeamProject(teamProjectName);
 
-            var plans = test.TestPlans.Query("SELECT * FROM TestPlan");
-            return plans;
+            return test.TestPlans.Query("SELECT * FROM TestPlan");
 
         }
     }

@@ -55,10 +55,9 @@ namespace TestPlanWordWriter.Common.Word
         /// </summary>
         public static string BuildTag(int testPlanId)
         {
-            string tag = String.Format("{0}{1}{2}", ContentControlIdentification.TEST_PLAN_DOCWRITER_PREFIX_V2, 
-                                                    ContentControlIdentification.TEST_PLAN_TOKEN_SEPARATOR, 
-                                                    testPlanId.ToString());
-            return tag;
+            return String.Format("{0}{1}{2}", ContentControlIdentification.TEST_PLAN_DOCWRITER_PREFIX_V2, 
+                                              ContentControlIdentification.TEST_PLAN_TOKEN_SEPARATOR, 
+                                              testPlanId.ToString());
         }
 
         public static string BuildTag(int testPlanId, TestResultsSettings settings)

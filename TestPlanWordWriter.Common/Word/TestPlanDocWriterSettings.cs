@@ -87,9 +87,7 @@ namespace TestPlanWordWriter.Common.Word
                 {
                     // Deserialize throws InvalidOperationException when the XML does not match
                     // this type's layout, for example when the root element has a different name.
-                    Object deserializedObject = serializer.Deserialize(reader);
-                
-                    return deserializedObject as TestPlanDocWriterSettings;
+                    return serializer.Deserialize(reader) as TestPlanDocWriterSettings;
                 }
             }
         }
