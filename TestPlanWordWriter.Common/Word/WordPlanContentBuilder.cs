@@ -116,8 +116,8 @@ namespace TestPlanWordWriter.Common.Word
             Paragraph titleParagraph = new Paragraph();
             {
                 ParagraphProperties paragraphProperties = new ParagraphProperties();
-                ParagraphStyleId paragraphStyleId1 = BuildStyleFromStyleName(titleStyleName);
-                paragraphProperties.AppendChild(paragraphStyleId1);
+                ParagraphStyleId paragraphStyleId = BuildStyleFromStyleName(titleStyleName);
+                paragraphProperties.AppendChild(paragraphStyleId);
                 titleParagraph.AppendChild(paragraphProperties);
                 titleParagraph.AppendChild(new Run(new DocumentFormat.OpenXml.Wordprocessing.Text(RemoveFormatting(title))));
                 mainContentContainer.AppendChild(titleParagraph);
